@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Belveza.ECM.Migration.Common
+{
+    public class UITabCollection : List<UITab>
+    {
+    }
+}
