@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using Belveza.ECM.Migration.Common.Data.SqlCE;
 using CYMEVEL.Migration.Common;
 
 namespace Belveza.ECM.Migration.Common

@@ -1,5 +1,4 @@
 using System.Data.SqlClient;
-using Belveza.ECM.Migration.Common.Data.SqlCE;
 using CYMEVEL.Migration.Common;
 
 namespace Belveza.ECM.Migration.Common
