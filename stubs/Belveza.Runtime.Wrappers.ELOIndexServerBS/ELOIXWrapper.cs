@@ -59,6 +59,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         public void Logout()
         {
+            if (_server != null)
+                _server.logout();
             _server = null;
             _userId = -1;
         }

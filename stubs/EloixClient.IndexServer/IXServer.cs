@@ -167,11 +167,15 @@ namespace EloixClient.IndexServer
 
         #region calls of the client wrapper
 
+        /// <summary>The number of open sessions.</summary>
+        public int Sessions { get; private set; }
+
         /// <summary>Opens a session for the user and returns its id; a new user name is registered.</summary>
         public int logon(string userName)
         {
             lock (_sync)
             {
+                Sessions++;
                 UserInfo user = FindUser(userName);
                 if (user == null)
                 {
@@ -179,6 +183,14 @@ namespace EloixClient.IndexServer
                     _users[user.id] = user;
                 }
                 return user.id;
+            }
+        }
+
+        public void logout()
+        {
+            lock (_sync)
+            {
+                Sessions--;
             }
         }
 
