@@ -31,7 +31,7 @@ namespace Belveza.ECM.Migration.Common
 				{
 					if (string.IsNullOrEmpty(parts[partIndex].Trim()))
 					{
-						problems.Add(string.Format("Structure #{0} with empty arc path element: {1}", partIndex, path));
+						problems.Add(string.Format("Structure #{0} with empty arc path element: {1}", structureIndex + 1, path));
 					}
 				}
 			}
