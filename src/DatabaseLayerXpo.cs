@@ -72,7 +72,7 @@ namespace Belveza.ECM.Migration.Common {
             string safeSchemaName = EscapeSqlLiteral(schemaName);
             string safeTableName = EscapeSqlLiteral(tableName);
 
-            sql = string.Format("SELECT COLUMN_NAME As ColName FROM INFORMATION_SCHEMA.COLUMNS WHERE SCHEMA_NAME = '{0}' AND TABLE_NAME = '{1}'", safeSchemaName, safeTableName);
+            sql = string.Format("SELECT COLUMN_NAME As ColName FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_SCHEMA = '{0}' AND TABLE_NAME = '{1}'", safeSchemaName, safeTableName);
             if (_dataStore is DB2ConnectionProvider)
                 sql = string.Format("SELECT COLNAME, TYPENAME, LENGTH FROM syscat.columns WHERE tabschema = '{0}' AND tabname = '{1}'", safeSchemaName, safeTableName);
             

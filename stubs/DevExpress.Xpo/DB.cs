@@ -79,6 +79,8 @@ namespace DevExpress.Xpo.DB
                 connection.Open();
         }
 
+        private readonly HashSet<Type> _checkedClasses = new HashSet<Type>();
+
         public IDbConnection Connection { get; private set; }
         public AutoCreateOption AutoCreateOption { get; private set; }
 
@@ -91,6 +93,7 @@ namespace DevExpress.Xpo.DB
         {
             foreach (DeleteStatement statement in dmlStatements.Cast<DeleteStatement>())
             {
+                UpdateSchema(new[] { statement.ClassInfo });
                 List<object> parameters = new List<object>();
                 string sql = "DELETE FROM " + QuoteName(statement.ClassInfo.TableName) + " WHERE " + statement.Criteria.ToSql(statement.ClassInfo, QuoteName, parameters);
                 int affected = Execute(sql, parameters.ToArray());
@@ -100,12 +103,15 @@ namespace DevExpress.Xpo.DB
             return new ModificationResult();
         }
 
-        /// <summary>Creates each class's table, and its missing columns, when the store may create the schema.</summary>
+        /// <summary>
+        /// Creates each class's table, and its missing columns, when the store may create the schema;
+        /// a class is checked once, when it is first used.
+        /// </summary>
         internal void UpdateSchema(XPClassInfo[] classes)
         {
             if (AutoCreateOption == AutoCreateOption.None)
                 return;
-            foreach (XPClassInfo info in classes)
+            foreach (XPClassInfo info in classes.Where(c => _checkedClasses.Add(c.ClassType)))
             {
                 Execute("CREATE TABLE IF NOT EXISTS " + QuoteName(info.TableName) + " (" + QuoteName(XPClassInfo.KeyColumn) + " " + KeyColumnDefinition + ")");
                 HashSet<string> existing;

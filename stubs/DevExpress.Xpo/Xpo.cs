@@ -134,7 +134,7 @@ namespace DevExpress.Xpo
         /// <summary>Evaluates an aggregate such as Count() over the objects the criteria selects.</summary>
         public object Evaluate<T>(CriteriaOperator expression, CriteriaOperator criteria)
         {
-            XPClassInfo info = GetClassInfo(typeof(T));
+            XPClassInfo info = Prepared(typeof(T));
             List<object> parameters = new List<object>();
             Func<string, string> quote = ((ConnectionProviderSql)DataLayer.DataStore).QuoteName;
             string sql = "SELECT " + expression.ToSql(info, quote, parameters) + " FROM " + quote(info.TableName) + Where(info, criteria, quote, parameters);
@@ -167,7 +167,7 @@ namespace DevExpress.Xpo
             if (obj.IsDeleted)
                 return;
             obj.CallOnSaving();
-            XPClassInfo info = GetClassInfo(obj.GetType());
+            XPClassInfo info = Prepared(obj.GetType());
             foreach (PropertyInfo member in info.Members.Where(m => typeof(XPObject).IsAssignableFrom(m.PropertyType)))
             {
                 XPObject referenced = (XPObject)member.GetValue(obj, null);
@@ -199,7 +199,7 @@ namespace DevExpress.Xpo
 
         internal List<XPObject> Load(Type type, CriteriaOperator criteria, bool firstOnly)
         {
-            XPClassInfo info = GetClassInfo(type);
+            XPClassInfo info = Prepared(type);
             List<object> parameters = new List<object>();
             Func<string, string> quote = ((ConnectionProviderSql)DataLayer.DataStore).QuoteName;
             string sql = "SELECT " + quote(XPClassInfo.KeyColumn) + string.Concat(info.Members.Select(m => ", " + quote(m.Name)))
@@ -271,6 +271,14 @@ namespace DevExpress.Xpo
         private static string Where(XPClassInfo info, CriteriaOperator criteria, Func<string, string> quote, List<object> parameters)
         {
             return ReferenceEquals(criteria, null) ? string.Empty : " WHERE " + criteria.ToSql(info, quote, parameters);
+        }
+
+        /// <summary>The class's metadata, its table made first where it is missing.</summary>
+        private XPClassInfo Prepared(Type type)
+        {
+            XPClassInfo info = GetClassInfo(type);
+            Store(s => { s.UpdateSchema(new[] { info }); return 0; });
+            return info;
         }
 
         private T Store<T>(Func<ConnectionProviderSql, T> call)
