@@ -15,12 +15,12 @@ mariadb-admin ping --silent 2>/dev/null || $SUDO service mariadb start
 $SUDO mariadb -e "CREATE USER IF NOT EXISTS 'migration'@'localhost' IDENTIFIED BY 'migration';
   CREATE USER IF NOT EXISTS 'migration'@'127.0.0.1' IDENTIFIED BY 'migration';
   GRANT ALL ON *.* TO 'migration'@'localhost', 'migration'@'127.0.0.1';
-  CREATE DATABASE IF NOT EXISTS migration_odbc;"
-printf '[migration_odbc]\nDriver=MariaDB Unicode\nServer=127.0.0.1\nPort=3306\nDatabase=migration_odbc\n' | $SUDO odbcinst -i -s -l -r >/dev/null
+  CREATE DATABASE IF NOT EXISTS migration_test;"
+printf '[migration_test]\nDriver=MariaDB Unicode\nServer=127.0.0.1\nPort=3306\nDatabase=migration_test\n' | $SUDO odbcinst -i -s -l -r >/dev/null
 
 # The tests reach MariaDB through these settings.
 export MIGRATION_TEST_MYSQL="Server=127.0.0.1;Port=3306" MIGRATION_TEST_MYSQL_USER=migration MIGRATION_TEST_MYSQL_PASSWORD=migration
-export MIGRATION_TEST_ODBC_DSN=migration_odbc
+export MIGRATION_TEST_ODBC_DSN=migration_test MIGRATION_TEST_MYSQL_DATABASE=migration_test
 
 dotnet build tests/CYMEVEL.Migration.Common.Tests.csproj
 xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \

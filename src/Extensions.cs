@@ -8,7 +8,9 @@ namespace Belveza.ECM.Migration.Common
 	{
 		public static IDataReader GetDataReader(this IDbConnection connection, string sql)
 		{
-			return null;
+			IDbCommand command = connection.CreateCommand();
+			command.CommandText = sql;
+			return command.ExecuteReader();
 		}
 
 		/// <summary>

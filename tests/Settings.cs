@@ -8,6 +8,7 @@ namespace CYMEVEL.Migration.Common.Tests
         public static string MySqlServer { get { return Get("MIGRATION_TEST_MYSQL"); } }
         public static string MySqlUser { get { return Get("MIGRATION_TEST_MYSQL_USER"); } }
         public static string MySqlPassword { get { return Get("MIGRATION_TEST_MYSQL_PASSWORD"); } }
+        public static string MySqlDatabase { get { return Get("MIGRATION_TEST_MYSQL_DATABASE"); } }
         public static string OdbcDsn { get { return Get("MIGRATION_TEST_ODBC_DSN"); } }
 
         private static string Get(string name)

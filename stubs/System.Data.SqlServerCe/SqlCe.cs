@@ -94,29 +94,80 @@ namespace System.Data.SqlServerCe
 
         internal SqliteDataAdapter Inner { get; private set; }
 
+        private string _tableName;
+
         /// <summary>
         /// Like SQL CE, a computed column of integers (COUNT, MAX, MIN of an int column) is an int,
         /// where SQLite would hand back a 64-bit integer.
         /// </summary>
         public int Fill(DataTable dataTable)
         {
+            DataTable loaded = new DataTable();
+            int count = Inner.Fill(loaded);
+            System.Collections.Generic.HashSet<string> computed = new System.Collections.Generic.HashSet<string>();
             using (IDataReader reader = Inner.SelectCommand.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
             {
                 foreach (DataRow column in reader.GetSchemaTable().Rows)
                 {
-                    Type type = (Type)column["DataType"];
-                    if (type == typeof(long) && string.IsNullOrEmpty(Convert.ToString(column["BaseTableName"])))
-                        type = typeof(int);
-                    if (!dataTable.Columns.Contains((string)column["ColumnName"]))
-                        dataTable.Columns.Add((string)column["ColumnName"], type);
+                    string baseTable = column["BaseTableName"] as string;
+                    _tableName = _tableName ?? baseTable;
+                    if (string.IsNullOrEmpty(baseTable))
+                        computed.Add((string)column["ColumnName"]);
                 }
             }
-            return Inner.Fill(dataTable);
+            foreach (DataColumn column in loaded.Columns)
+            {
+                if (!dataTable.Columns.Contains(column.ColumnName))
+                    dataTable.Columns.Add(column.ColumnName, column.DataType == typeof(long) && computed.Contains(column.ColumnName) ? typeof(int) : column.DataType);
+            }
+            foreach (DataRow row in loaded.Rows)
+                dataTable.Rows.Add(row.ItemArray);
+            dataTable.AcceptChanges();
+            return count;
         }
 
         public int Update(DataTable dataTable)
         {
+            if (Inner.UpdateCommand == null && !string.IsNullOrEmpty(_tableName))
+                Inner.UpdateCommand = UniqueIndexUpdate(dataTable);
             return Inner.Update(dataTable);
+        }
+
+        /// <summary>
+        /// SQL CE takes the columns of a unique index as the key of a table without a primary key;
+        /// SQLite's reader reports no such key, so the update statement is made here from the index.
+        /// </summary>
+        private SqliteCommand UniqueIndexUpdate(DataTable dataTable)
+        {
+            SqliteConnection connection = Inner.SelectCommand.Connection;
+            Func<string, string[]> names = sql =>
+            {
+                using (SqliteCommand cmd = new SqliteCommand(sql, connection))
+                using (IDataReader reader = cmd.ExecuteReader())
+                {
+                    System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
+                    while (reader.Read())
+                        result.Add(reader.GetString(0));
+                    return result.ToArray();
+                }
+            };
+            string table = _tableName.Replace("'", "''");
+            if (names("SELECT name FROM pragma_table_info('" + table + "') WHERE pk > 0").Length > 0)
+                return null;
+            string index = names("SELECT name FROM pragma_index_list('" + table + "') WHERE \"unique\" = 1 ORDER BY seq").FirstOrDefault();
+            if (index == null)
+                return null;
+            string[] keys = names("SELECT name FROM pragma_index_info('" + index.Replace("'", "''") + "') ORDER BY seqno");
+
+            SqliteCommand update = new SqliteCommand(connection);
+            DataColumn[] columns = dataTable.Columns.Cast<DataColumn>().ToArray();
+            update.CommandText = "UPDATE \"" + _tableName + "\" SET " + string.Join(", ", columns.Select((c, i) => "\"" + c.ColumnName + "\" = @v" + i))
+                + " WHERE " + string.Join(" AND ", keys.Select((k, i) => "\"" + k + "\" = @k" + i));
+            for (int i = 0; i < columns.Length; i++)
+                update.Parameters.Add(new SqliteParameter("@v" + i) { SourceColumn = columns[i].ColumnName });
+            for (int i = 0; i < keys.Length; i++)
+                update.Parameters.Add(new SqliteParameter("@k" + i) { SourceColumn = keys[i], SourceVersion = DataRowVersion.Original });
+            return update;
         }
 
         public void Dispose()
