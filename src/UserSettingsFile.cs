@@ -6,14 +6,16 @@ namespace Belveza.ECM.Migration.Common
     [XmlRoot("settings")]
     public class UserSettingsFile
     {
-        public UserSettingsDictionary InnerSettings { get; set; }
+        public UserSettingsDictionary InnerSettings { get; set; } = new UserSettingsDictionary();
 
         public static UserSettingsFile FromFile(string fileName)
         {
             XmlSerializer xsz = new XmlSerializer(typeof(UserSettingsFile));
 
-            // Always returns null; the file is not read.
-            return null;
+            using (FileStream fs = File.OpenRead(fileName))
+            {
+                return (UserSettingsFile)xsz.Deserialize(fs);
+            }
         }
 
         public void Save(string fileName)
