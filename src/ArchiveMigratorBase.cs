@@ -129,7 +129,7 @@ namespace Belveza.ECM.Migration.Common
 					fileAppender.MaxSizeRollBackups = -1;
 					fileAppender.MaximumFileSize = "100MB";
 					fileAppender.PreserveLogFileNameExtension = true;
-					fileAppender.StaticLogFileName = false;
+					fileAppender.StaticLogFileName = true;
 					fileAppender.CountDirection = 0;
                     // The root layout is cast to PatternLayout, so any other layout type throws
                     // here.

@@ -84,8 +84,8 @@ namespace Belveza.ECM.Migration.Common
                             foreach (Assembly loadedAssembly in System.AppDomain.CurrentDomain.GetAssemblies()) 
                             {
                                 // Files already loaded are skipped, compared by path ignoring
-                                // case.
-                                if (String.Compare(loadedAssembly.Location, f, true) == 0) 
+                                // case; generated assemblies have no path to compare.
+                                if (!loadedAssembly.IsDynamic && String.Compare(loadedAssembly.Location, f, true) == 0) 
                                 {
                                     loadAssembly = false;
                                     break;
