@@ -25,3 +25,7 @@ export MIGRATION_TEST_ODBC_DSN=migration_test MIGRATION_TEST_MYSQL_DATABASE=migr
 dotnet build tests/CYMEVEL.Migration.Common.Tests.csproj
 xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   tests/bin/Debug/net48/CYMEVEL.Migration.Common.Tests.dll -noshadow -xml tests/bin/results.xml "$@"
+
+# The example must still build and run.
+dotnet build examples/MigrationExample/MigrationExample.csproj
+mono examples/MigrationExample/bin/Debug/net48/MigrationExample.exe
