@@ -53,6 +53,7 @@ namespace Belveza.ECM.Migration.Common {
                     }
                 }
                 cache._fileName = fileName;
+                _instance = cache;
             }
             return cache;
         }

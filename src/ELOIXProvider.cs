@@ -162,12 +162,13 @@ namespace Belveza.ECM.Migration.Common
         /// <returns>Current archive GUID</returns>
         public string GetArchiveGuid()
         {
-            // m_archiveGuid is never assigned in the shown code, so each call asks the server.
+            // The GUID is asked of the server once and kept for later calls.
             string tmp = m_archiveGuid;
 
             if (String.IsNullOrEmpty(tmp))
             {
                 tmp = IXWrapper.GetArcGuid();
+                m_archiveGuid = tmp;
             }
 
             return tmp;

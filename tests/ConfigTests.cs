@@ -91,13 +91,28 @@ namespace CYMEVEL.Migration.Common.Tests
             CredentialsCache.Open().RegisterCredentials("reader", "pw", "dbserver", "archive");
 
             Assert.True(File.Exists(file));
-            Credentials read = CredentialsCache.Open().QueryCredentials("dbserver", "archive");
-            Assert.Equal(new[] { "reader", "pw" }, new[] { read.UserName, read.Password });
+            AppDomain freshRun = AppDomain.CreateDomain("fresh run", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                freshRun.DoCallBack(QueryCredentialsInThisDomain);
+                Assert.Equal("reader|pw", freshRun.GetData("credentials"));
+            }
+            finally
+            {
+                AppDomain.Unload(freshRun);
+            }
+            Assert.Equal("pw", CredentialsCache.Open().QueryCredentials("dbserver", "archive").Password);
             Assert.Null(CredentialsCache.Open().QueryCredentials("dbserver"));
 
             CredentialsCache.Clear();
             Assert.False(File.Exists(file));
             Assert.Null(CredentialsCache.Open().QueryCredentials("dbserver", "archive"));
+        }
+
+        private static void QueryCredentialsInThisDomain()
+        {
+            Credentials read = CredentialsCache.Open().QueryCredentials("dbserver", "archive");
+            AppDomain.CurrentDomain.SetData("credentials", read.UserName + "|" + read.Password);
         }
 
         [Fact]
