@@ -34,7 +34,6 @@ namespace EloixClient.IndexServer
 
         private IXServer(string url)
         {
-            Url = url;
             ArchiveGuid = "(" + Guid.NewGuid().ToString().ToUpper() + ")";
             int ix = url.IndexOf("/ix-", StringComparison.OrdinalIgnoreCase);
             ArchiveName = ix >= 0 ? url.Substring(ix + 4).Split('/')[0] : url;
@@ -56,7 +55,6 @@ namespace EloixClient.IndexServer
             }
         }
 
-        public string Url { get; private set; }
         public string ArchiveGuid { get; private set; }
         public string ArchiveName { get; set; }
 
