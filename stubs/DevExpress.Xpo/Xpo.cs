@@ -136,7 +136,7 @@ namespace DevExpress.Xpo
         {
             XPClassInfo info = Prepared(typeof(T));
             List<object> parameters = new List<object>();
-            Func<string, string> quote = ((ConnectionProviderSql)DataLayer.DataStore).QuoteName;
+            Func<string, string> quote = Quote;
             string sql = "SELECT " + expression.ToSql(info, quote, parameters) + " FROM " + quote(info.TableName) + Where(info, criteria, quote, parameters);
             object value = Store(s => s.SelectData(sql, parameters.ToArray())).ResultSet[0].Rows[0].Values[0];
             return value is long ? (object)Convert.ToInt32(value) : value;
@@ -201,7 +201,7 @@ namespace DevExpress.Xpo
         {
             XPClassInfo info = Prepared(type);
             List<object> parameters = new List<object>();
-            Func<string, string> quote = ((ConnectionProviderSql)DataLayer.DataStore).QuoteName;
+            Func<string, string> quote = Quote;
             string sql = "SELECT " + quote(XPClassInfo.KeyColumn) + string.Concat(info.Members.Select(m => ", " + quote(m.Name)))
                 + " FROM " + quote(info.TableName) + Where(info, criteria, quote, parameters) + " ORDER BY " + quote(XPClassInfo.KeyColumn) + (firstOnly ? " LIMIT 1" : string.Empty);
             SelectedData data = Store(s => s.SelectData(sql, parameters.ToArray()));
@@ -224,19 +224,27 @@ namespace DevExpress.Xpo
 
         private XPObject GetObjectByKey(Type type, int oid)
         {
+            return Loaded(type, oid) ?? Load(type, CriteriaOperator.Parse("Oid = ?", oid), true).FirstOrDefault();
+        }
+
+        /// <summary>The object of this row already in the session, or null.</summary>
+        private XPObject Loaded(Type type, int oid)
+        {
             Dictionary<int, XPObject> objects;
             XPObject obj;
-            if (_loaded.TryGetValue(type, out objects) && objects.TryGetValue(oid, out obj))
-                return obj;
-            return Load(type, CriteriaOperator.Parse("Oid = ?", oid), true).FirstOrDefault();
+            return _loaded.TryGetValue(type, out objects) && objects.TryGetValue(oid, out obj) ? obj : null;
+        }
+
+        private Func<string, string> Quote
+        {
+            get { return ((ConnectionProviderSql)DataLayer.DataStore).QuoteName; }
         }
 
         private XPObject Materialize(XPClassInfo info, object[] row)
         {
             int oid = Convert.ToInt32(row[0]);
-            Dictionary<int, XPObject> objects;
-            XPObject obj;
-            if (_loaded.TryGetValue(info.ClassType, out objects) && objects.TryGetValue(oid, out obj))
+            XPObject obj = Loaded(info.ClassType, oid);
+            if (obj != null)
                 return obj;
             obj = (XPObject)Activator.CreateInstance(info.ClassType, this);
             obj.Oid = oid;
