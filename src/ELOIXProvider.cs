@@ -86,13 +86,9 @@ namespace Belveza.ECM.Migration.Common
             get {
                 if (this.m_ixWrapper == null)
                 {
-                    // Logs in lazily on first use; Login assigns m_ixWrapper, so the version is
-                    // read from the new wrapper.
+                    // Logs in lazily on first use; Login assigns m_ixWrapper and m_version.
                     if (!Login(this.m_connectionProfile.ELOUserName, this.m_connectionProfile.ELOPassword, this.m_connectionProfile.RepositoryURL))
                         throw new ELOProviderException("Error while logging on to archive '{0}' with user '{1}'", ELOExceptionTopic.Login, this.m_connectionProfile.ArcName, this.m_connectionProfile.ELOUserName);
-
-                    // Cached version used by GetMajorVersion; it is only set here.
-                    m_version = this.m_ixWrapper.GetIXVersion();
                 }
 
                 return this.m_ixWrapper;
@@ -162,13 +158,12 @@ namespace Belveza.ECM.Migration.Common
         /// <returns>Current archive GUID</returns>
         public string GetArchiveGuid()
         {
-            // The GUID is asked of the server once and kept for later calls.
+            // m_archiveGuid is never assigned in the shown code, so each call asks the server.
             string tmp = m_archiveGuid;
 
             if (String.IsNullOrEmpty(tmp))
             {
                 tmp = IXWrapper.GetArcGuid();
-                m_archiveGuid = tmp;
             }
 
             return tmp;
@@ -382,7 +377,8 @@ namespace Belveza.ECM.Migration.Common
                 m_ixWrapper.Login();
 
                 log.InfoFormat("Licensee: {0}", m_ixWrapper.GetLicenseeName());
-                log.InfoFormat("IX-Version: {0}", m_ixWrapper.GetIXVersion());
+                m_version = m_ixWrapper.GetIXVersion();
+                log.InfoFormat("IX-Version: {0}", m_version);
             }
             catch (Exception ex)
             {

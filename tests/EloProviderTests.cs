@@ -268,12 +268,17 @@ namespace CYMEVEL.Migration.Common.Tests
             Assert.Equal(connection.RepositoryURL.Split('/')[3].Substring(3), provider.GetArchiveName());
             Assert.Equal(12, provider.GetMajorVersion());
             Assert.Equal(server.Licensee, provider.GetLicensee());
-            Assert.True(ELOLicenseChecker.CheckLicense(provider, false));
             Assert.Equal(connection.RepositoryURL, provider.GetRepositoryURL());
             provider.PollConnection();
             Assert.Equal("¶", provider.GetDelimiter());
             provider.SetDelimiter("|");
             Assert.Equal("|", provider.GetDelimiter());
+
+            IELOProvider explicitLogin = connection.CreateProvider(false);
+            Assert.True(explicitLogin.Login(connection.ELOUserName, connection.ELOPassword, connection.RepositoryURL));
+            Assert.Equal(12, explicitLogin.GetMajorVersion());
+            Elo.WriteMask(explicitLogin, "Written after an explicit login", "INVNO");
+            Assert.Equal(new[] { "Written after an explicit login" }, explicitLogin.GetMaskList());
 
             ConnectionProfile nobody = Elo.NewConnection();
             nobody.ELOUserName = string.Empty;

@@ -248,17 +248,8 @@ namespace DevExpress.Xpo.DB
         }
     }
 
-    /// <summary>IBM DB2; no DB2 client is here, so XpoDefault makes no such store.</summary>
-    public class DB2ConnectionProvider : ConnectionProviderSql
+    /// <summary>IBM DB2: only the type that DatabaseLayerXpo tests for; no DB2 client is here, so no such store is made.</summary>
+    public class DB2ConnectionProvider
     {
-        public DB2ConnectionProvider(IDbConnection connection, AutoCreateOption autoCreateOption)
-            : base(connection, autoCreateOption)
-        {
-        }
-
-        protected override string KeyColumnDefinition { get { return "INT NOT NULL GENERATED ALWAYS AS IDENTITY PRIMARY KEY"; } }
-        protected override string LastIdentitySql { get { return "SELECT IDENTITY_VAL_LOCAL() FROM SYSIBM.SYSDUMMY1"; } }
-        protected override string TextType(int size) { return size < 0 ? "CLOB" : "VARCHAR(" + size + ")"; }
-        internal override string QuoteName(string name) { return "\"" + name.Replace("\"", "\"\"") + "\""; }
     }
 }

@@ -140,24 +140,26 @@ namespace System.Data.SqlServerCe
         private SqliteCommand UniqueIndexUpdate(DataTable dataTable)
         {
             SqliteConnection connection = Inner.SelectCommand.Connection;
-            Func<string, string[]> names = sql =>
+            Func<string, string, string[]> names = (sql, name) =>
             {
                 using (SqliteCommand cmd = new SqliteCommand(sql, connection))
-                using (IDataReader reader = cmd.ExecuteReader())
                 {
-                    System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
-                    while (reader.Read())
-                        result.Add(reader.GetString(0));
-                    return result.ToArray();
+                    cmd.Parameters.Add(new SqliteParameter("@name", name));
+                    using (IDataReader reader = cmd.ExecuteReader())
+                    {
+                        System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
+                        while (reader.Read())
+                            result.Add(reader.GetString(0));
+                        return result.ToArray();
+                    }
                 }
             };
-            string table = _tableName.Replace("'", "''");
-            if (names("SELECT name FROM pragma_table_info('" + table + "') WHERE pk > 0").Length > 0)
+            if (names("SELECT name FROM pragma_table_info(@name) WHERE pk > 0", _tableName).Length > 0)
                 return null;
-            string index = names("SELECT name FROM pragma_index_list('" + table + "') WHERE \"unique\" = 1 ORDER BY seq").FirstOrDefault();
+            string index = names("SELECT name FROM pragma_index_list(@name) WHERE \"unique\" = 1 ORDER BY seq", _tableName).FirstOrDefault();
             if (index == null)
                 return null;
-            string[] keys = names("SELECT name FROM pragma_index_info('" + index.Replace("'", "''") + "') ORDER BY seqno");
+            string[] keys = names("SELECT name FROM pragma_index_info(@name) ORDER BY seqno", index);
 
             SqliteCommand update = new SqliteCommand(connection);
             DataColumn[] columns = dataTable.Columns.Cast<DataColumn>().ToArray();
