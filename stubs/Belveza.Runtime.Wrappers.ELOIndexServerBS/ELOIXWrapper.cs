@@ -116,9 +116,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 Sord folder = FindFolder(parentId, names[i]);
                 if (folder == null)
                 {
-                    folder = Server.createSord(parentId.ToString(), null, EditInfoC.mbAll).sord;
-                    folder.name = names[i];
-                    folder.sortOrder = i < flags.Length ? Convert.ToInt32(flags[i]) : 0;
+                    folder = NewFolder(parentId, null, names[i], i < flags.Length ? Convert.ToInt32(flags[i]) : 0);
                     folder.id = Server.checkinSord(folder);
                 }
                 parentId = folder.id;
@@ -226,6 +224,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             if (names.Any(n => n.Trim().Length == 0))
                 throw new ArgumentException("Empty folder name in repository path " + repositoryPath);
             return names;
+        }
+
+        /// <summary>A new folder below the parent, not yet checked in.</summary>
+        internal Sord NewFolder(int parentId, string maskId, string name, int sortOrder)
+        {
+            Sord folder = Server.createSord(parentId.ToString(), maskId, EditInfoC.mbAll).sord;
+            folder.name = name;
+            folder.sortOrder = sortOrder;
+            return folder;
         }
 
         internal Sord FindFolder(int parentId, string name)

@@ -95,11 +95,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
                 Sord folder = element.AlwaysNew ? null : _wrapper.FindFolder(parentId, name);
                 ELOStructureElementContext ctx = new ELOStructureElementContext { Element = element, TargetSord = folder, NeedsCheckin = folder == null };
                 if (folder == null)
-                {
-                    ctx.TargetSord = _wrapper.Server.createSord(parentId.ToString(), element.MaskId, EditInfoC.mbAll).sord;
-                    ctx.TargetSord.name = name;
-                    ctx.TargetSord.sortOrder = element.SortMode == null ? 0 : Convert.ToInt32(element.SortMode);
-                }
+                    ctx.TargetSord = _wrapper.NewFolder(parentId, element.MaskId, name, element.SortMode == null ? 0 : Convert.ToInt32(element.SortMode));
 
                 BeforeCheckin?.Invoke(ctx);
                 if (ctx.NeedsCheckin)

@@ -34,10 +34,10 @@ namespace EloixClient.IndexServer
 
         private IXServer(string url)
         {
-            ArchiveGuid = "(" + Guid.NewGuid().ToString().ToUpper() + ")";
+            ArchiveGuid = NewGuid();
             int ix = url.IndexOf("/ix-", StringComparison.OrdinalIgnoreCase);
             ArchiveName = ix >= 0 ? url.Substring(ix + 4).Split('/')[0] : url;
-            _sords[ROOT_ID] = new Sord { id = ROOT_ID, guid = "(" + Guid.NewGuid().ToString().ToUpper() + ")", name = ArchiveName, parentId = 0 };
+            _sords[ROOT_ID] = new Sord { id = ROOT_ID, guid = NewGuid(), name = ArchiveName, parentId = 0 };
         }
 
         /// <summary>The repository served at this URL, created empty on first use.</summary>
@@ -297,7 +297,7 @@ namespace EloixClient.IndexServer
             {
                 FindSord(objId.ToString());
                 Dictionary<string, string> map;
-                string mapKey = domain.ToLower() + "/" + objId;
+                string mapKey = MapKey(domain, objId);
                 if (!_maps.TryGetValue(mapKey, out map))
                     _maps[mapKey] = map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 foreach (KeyValue kv in data)
@@ -310,7 +310,7 @@ namespace EloixClient.IndexServer
             lock (_sync)
             {
                 Dictionary<string, string> map;
-                if (!_maps.TryGetValue(domain.ToLower() + "/" + objId, out map))
+                if (!_maps.TryGetValue(MapKey(domain, objId), out map))
                     return new KeyValue[0];
                 return map.Select(kv => new KeyValue { key = kv.Key, value = kv.Value }).ToArray();
             }
@@ -323,6 +323,17 @@ namespace EloixClient.IndexServer
         private int NextId()
         {
             return _nextId++;
+        }
+
+        private static string NewGuid()
+        {
+            return "(" + Guid.NewGuid().ToString().ToUpper() + ")";
+        }
+
+        /// <summary>Map data is kept per domain, named in any case, and object.</summary>
+        private static string MapKey(string domain, int objId)
+        {
+            return domain.ToLower() + "/" + objId;
         }
 
         private UserInfo FindUser(string userName)
@@ -379,7 +390,7 @@ namespace EloixClient.IndexServer
             if (sord.id < 0)
             {
                 sord.id = NextId();
-                sord.guid = "(" + Guid.NewGuid().ToString().ToUpper() + ")";
+                sord.guid = NewGuid();
             }
             else if (_sords.ContainsKey(sord.id))
             {

@@ -38,8 +38,9 @@ namespace System.Data.SqlServerCe
 
         public override void Open()
         {
-            if (!IO.File.Exists(SqlCeEngine.GetDataSource(_connectionString)))
-                throw new InvalidOperationException("The database file cannot be found: " + SqlCeEngine.GetDataSource(_connectionString));
+            string fileName = SqlCeEngine.GetDataSource(_connectionString);
+            if (!IO.File.Exists(fileName))
+                throw new InvalidOperationException("The database file cannot be found: " + fileName);
             Inner.Open();
         }
 
