@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Security.Cryptography;
 using Belveza.ECM.Migration.Common;
 using Xunit;
 
@@ -18,7 +19,9 @@ namespace CYMEVEL.Migration.Common.Tests
 
             Assert.Equal("geheim äöü", StringCipher.Decrypt(cipher, "pass phrase"));
             Assert.NotEqual(cipher, StringCipher.Encrypt("geheim äöü", "pass phrase"));
-            Assert.ThrowsAny<Exception>(() => StringCipher.Decrypt(cipher, "other phrase"));
+            // A wrong key mostly fails the padding check; when the padding happens to fit, the text is garbage.
+            try { Assert.NotEqual("geheim äöü", StringCipher.Decrypt(cipher, "other phrase")); }
+            catch (CryptographicException) { }
         }
 
         [Fact]
