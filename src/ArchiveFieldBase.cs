@@ -210,7 +210,7 @@ namespace Belveza.ECM.Migration.Common
 
 		/// <summary>
 		/// Compares the other name against this one, so sorting runs in descending name order.
-		/// Non-fields and unnamed fields always give -1.
+		/// Non-fields always give -1; an unnamed field sorts after the named ones.
 		/// </summary>
 		public int CompareTo(object obj)
 		{
@@ -220,10 +220,7 @@ namespace Belveza.ECM.Migration.Common
 			if (obj is ArchiveFieldBase)
 			{
 				ArchiveFieldBase archiveField = (ArchiveFieldBase)obj;
-				if (!String.IsNullOrEmpty(archiveField.Name))
-				{
-					retValue = archiveField.Name.CompareTo(this.Name);
-				}
+				retValue = String.Compare(archiveField.Name, this.Name);
 			}
 
 			return retValue;

@@ -48,7 +48,8 @@ namespace Belveza.ECM.Migration.Common {
                         XmlNode credsNode = node.SelectSingleNode("credentials");
                         Credentials creds = new Credentials();
                         creds.UserName = credsNode.SelectSingleNode("username").InnerText;
-                        creds.Password = credsNode.SelectSingleNode("password").InnerText;
+                        string password = credsNode.SelectSingleNode("password").InnerText;
+                        creds.Password = Belveza.Security.Utils.IsEncrypted(password) ? Belveza.Security.Utils.DecryptPassword(password) : password;
                         cache._cacheItems.Add(key, creds);
                     }
                 }
@@ -71,7 +72,7 @@ namespace Belveza.ECM.Migration.Common {
                 item.AppendChild(doc.CreateElement("key")).InnerText = itemKey;
                 XmlNode itemCreds = item.AppendChild(doc.CreateElement("credentials"));
                 itemCreds.AppendChild(doc.CreateElement("username")).InnerText = creds.UserName;
-                itemCreds.AppendChild(doc.CreateElement("password")).InnerText = creds.Password;
+                itemCreds.AppendChild(doc.CreateElement("password")).InnerText = Belveza.Security.Utils.EncryptPassword(creds.Password);
             }
             doc.Save(_fileName);
         }

@@ -87,9 +87,9 @@ namespace Belveza.ECM.Migration.Common
             doc.ShortName = eloObject.Short;
             doc.Memo = eloObject.Memo;
             // Insert date carries time to the second, for example 20240131235959; the external
-            // date keeps only the day.
-            doc.InsertDate = eloObject.IDate.ToString("yyyyMMddHHmmss");
-            doc.ExternalDate = eloObject.XDate.ToString("yyyyMMdd");
+            // date keeps only the day; both in the invariant (Gregorian) calendar.
+            doc.InsertDate = eloObject.IDate.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+            doc.ExternalDate = eloObject.XDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
             doc.Guid = bracedGuid;
             doc.FullText = eloObject.FullTextContent;
             

@@ -107,8 +107,12 @@ namespace Belveza.ECM.Migration.Common
 				try
 				{
 					CultureInfo usculture = new CultureInfo("de-DE");
-					 valstring = Convert.ToString(Convert.ToDecimal(val));
-					log.Info("Formatted decimal value as " + valstring);
+					// Text keeps its form (leading zeros); only numbers are formatted as decimals.
+					if (!(val is string))
+					{
+						valstring = Convert.ToString(Convert.ToDecimal(val));
+						log.Info("Formatted decimal value as " + valstring);
+					}
 				}
 				catch (Exception)
 				{

@@ -145,9 +145,9 @@ namespace Belveza.ECM.Migration.Common
 		/// </summary>
 		private static string formatDate(System.DateTime dat)
 		{
-			// The format has no separators and uses the current culture's calendar; parseDate
+			// The format has no separators and uses the invariant (Gregorian) calendar; parseDate
 			// reads the same layout back.
-			return dat.ToString("yyyyMMddHHmmss");
+			return dat.ToString("yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -163,11 +163,11 @@ namespace Belveza.ECM.Migration.Common
 			}
 			else if (strin.Length == 8)
 			{
-				retVal = DateTime.ParseExact(strin, "yyyyMMdd", null);
+				retVal = DateTime.ParseExact(strin, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else if (strin.Length >= 14)
 			{
-				retVal = DateTime.ParseExact(strin, "yyyyMMddHHmmss", null);
+				retVal = DateTime.ParseExact(strin, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return retVal;
 		}

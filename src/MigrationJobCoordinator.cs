@@ -181,10 +181,12 @@ namespace Belveza.ECM.Migration.Common
 
 		/// <summary>
 		/// Forces the job back to Queued so a paused or finished job can run again, still subject
-		/// to the thread limit.
+		/// to the thread limit. A running job is left as it is.
 		/// </summary>
 		public void Start(MigrationJob job)
 		{
+			if (job.Status == JobStatus.Running)
+				return;
 			job.Status = JobStatus.Queued;
 			this.createRunners(job);
 		}

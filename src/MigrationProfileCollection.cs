@@ -35,6 +35,22 @@ namespace Belveza.ECM.Migration.Common
 			base.RemoveItem (index);
 		}
 
+		protected override void SetItem(int index, MigrationProfile item)
+		{
+			this[index].Parent = null;
+			base.SetItem(index, item);
+			item.Parent = this;
+		}
+
+		protected override void ClearItems()
+		{
+			foreach (MigrationProfile profile in this)
+			{
+				profile.Parent = null;
+			}
+			base.ClearItems();
+		}
+
 		public MigrationProfile this[Guid id]
 		{
 			get

@@ -132,8 +132,9 @@ namespace Belveza.ECM.Migration.Common
 						}
 					}
 				}
-                catch (Exception)
+                catch (Exception ex)
 				{
+                    log.Error(string.Format("Error while reading the plugins of assembly {0}: ", a.GetName().Name), ex);
 				}
 			}
 

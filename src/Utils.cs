@@ -89,6 +89,7 @@ namespace Belveza.ECM.Migration.Common
 							ret = "user";
 							break;
 					}
+					rk.Close();
 				}
 				if ( ret != "" )
 					break;
@@ -150,7 +151,7 @@ namespace Belveza.ECM.Migration.Common
 			offset--;
 			if ( val.Length < offset)
 			{
-				return val;
+				return "";
 			}
 			if ( val.Length < offset+length)
 			{
@@ -215,6 +216,7 @@ namespace Belveza.ECM.Migration.Common
 				cols[i++] = col;
 			}
 			dgv.DataSource = null;
+			dgv.Columns.Clear();
 			dgv.Columns.AddRange(cols);
 			dgv.DataSource = dataSource;
 		}

@@ -88,9 +88,11 @@ namespace CYMEVEL.Migration.Common.Tests
         public void CredentialsAreCachedBesideTheAssemblyUntilCleared()
         {
             string file = Path.Combine(Path.GetDirectoryName(typeof(CredentialsCache).Assembly.Location), "passwordCache.xml");
-            CredentialsCache.Open().RegisterCredentials("reader", "pw", "dbserver", "archive");
+            CredentialsCache cache = CredentialsCache.Open();
+            cache.RegisterCredentials("reader", "pw", "dbserver", "archive");
 
             Assert.True(File.Exists(file));
+            Assert.DoesNotContain(">pw<", File.ReadAllText(file));
             AppDomain freshRun = AppDomain.CreateDomain("fresh run", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
@@ -106,7 +108,9 @@ namespace CYMEVEL.Migration.Common.Tests
 
             CredentialsCache.Clear();
             Assert.False(File.Exists(file));
+            cache.RegisterCredentials("writer", "pw2", "other");
             Assert.Null(CredentialsCache.Open().QueryCredentials("dbserver", "archive"));
+            CredentialsCache.Clear();
         }
 
         private static void QueryCredentialsInThisDomain()

@@ -58,6 +58,15 @@ namespace CYMEVEL.Migration.Common.Tests
             Assert.True(Utils.IsNumeric(""));
             Assert.False(Utils.IsNumeric("-1"));
             Assert.False(Utils.IsNumeric("1.5"));
+
+            using (System.Windows.Forms.DataGridView grid = new System.Windows.Forms.DataGridView { AutoGenerateColumns = false })
+            {
+                System.Windows.Forms.DataGridViewColumn designed = new System.Windows.Forms.DataGridViewTextBoxColumn { DataPropertyName = "Length" };
+                grid.Columns.Add(designed);
+                grid.DataSource = new[] { "ab", "cde" };
+                Utils.RefreshDataGrid(grid);
+                Assert.Same(designed, grid.Columns.Cast<System.Windows.Forms.DataGridViewColumn>().Single());
+            }
         }
 
         [Serializable]

@@ -112,6 +112,9 @@ namespace CYMEVEL.Migration.Common.Tests
                 Assert.Equal(JobStatus.Running, jobs[1].Status);
                 Assert.Same(paused, jobs[1].Runner);
                 Assert.Equal(2, paused.Starts);
+                coordinator.Start(jobs[1]);
+                Assert.Equal(2, paused.Starts);
+                Assert.Single(coordinator.Runners);
                 paused.Finish();
                 WaitFor(() => jobs[1].Status == JobStatus.Finished);
                 Assert.Equal(JobStatus.Paused, jobs[2].Status);

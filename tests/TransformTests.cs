@@ -75,7 +75,7 @@ namespace CYMEVEL.Migration.Common.Tests
             Assert.Equal("42", eloObject.Keys["NUMBER"].Value);
             Assert.True(eloObject.Keys["NUMBER"].MapField);
             Assert.False(eloObject.Keys["TITLE"].MapField);
-            Assert.Equal("815", eloObject.Keys["CODE"].Value);
+            Assert.Equal("0815", eloObject.Keys["CODE"].Value);
         }
 
         [Fact]

@@ -35,8 +35,10 @@ namespace Belveza.ECM.Migration.Common.Forms
 		{
 			Graphics g = e.Graphics;
 			Rectangle r = panelTop.ClientRectangle;
-			LinearGradientBrush lBrush = new LinearGradientBrush(panelTop.ClientRectangle, Color.LightBlue, Color.LightCyan, LinearGradientMode.ForwardDiagonal);
-			g.FillRectangle(lBrush, r);
+			using (LinearGradientBrush lBrush = new LinearGradientBrush(panelTop.ClientRectangle, Color.LightBlue, Color.LightCyan, LinearGradientMode.ForwardDiagonal))
+			{
+				g.FillRectangle(lBrush, r);
+			}
 			// Draws a white rule two pixels above the bottom edge of the gradient banner.
 			g.DrawLine(Pens.White, 0, r.Height - 2, r.Width, r.Height - 2);
 		}
