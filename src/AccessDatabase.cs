@@ -78,7 +78,7 @@ namespace Belveza.ECM.Migration.Common
         }
 
         /// <summary>
-        /// Creates an empty Access file through ADOX COM; any failure just returns false.
+        /// Creates an empty Access file through ADOX COM; a failure to create it returns false.
         /// </summary>
         protected bool CreateAccessDB(string filename)
         {
@@ -94,6 +94,12 @@ namespace Belveza.ECM.Migration.Common
                     objADOX, 
                     new object[] { conn });
                 bRet = true;
+
+                // Closes the catalog's connection and releases the catalog, so the new file is not
+                // held open.
+                object connection = objADOX.GetType().InvokeMember("ActiveConnection", System.Reflection.BindingFlags.GetProperty, null, objADOX, null);
+                connection.GetType().InvokeMember("Close", System.Reflection.BindingFlags.InvokeMethod, null, connection, null);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(objADOX);
             }
             catch (Exception)
             {
@@ -135,7 +141,8 @@ namespace Belveza.ECM.Migration.Common
         {
             if (!System.IO.File.Exists(ConnectionInfo.FileName))
             {
-                CreateAccessDB(ConnectionInfo.FileName);
+                if (!CreateAccessDB(ConnectionInfo.FileName))
+                    throw new InvalidOperationException("The Access database " + ConnectionInfo.FileName + " could not be created");
             }
             
         }

@@ -35,9 +35,9 @@ namespace Belveza.ECM.Migration.Common
         public override bool ContainsField(string tableName, string fieldName)
         {
             bool ok = false;
-            tableName = tableName.Trim().ToLower();
-            // The name is lower-cased before the query; whether it matches depends on how the
-            // server compares names.
+            // The name is queried as given (trimmed), so it also matches on servers that compare
+            // table names case-sensitively.
+            tableName = tableName.Trim();
             DataTable table = GetDataTable(string.Format("SELECT * FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME = '{0}'", tableName.Replace("'", "''")));
             foreach (System.Data.DataRow row in table.Rows)
             {

@@ -115,8 +115,7 @@ namespace Belveza.ECM.Migration.Common
 			if(!ContainsTable("tblInvalidFiles"))
 			{
 				Execute(String.Format("CREATE TABLE tblInvalidFiles(DocUniqueID {0}(130), FileName {0}(255))", FieldTypeInfo.StringType));
-				// This index is built on tblDocuments, not on tblInvalidFiles.
-				Execute("CREATE INDEX idxifilesdocid ON tblDocuments(DocUniqueID)");
+				Execute("CREATE INDEX idxifilesdocid ON tblInvalidFiles(DocUniqueID)");
 			}
 
 			if (!ContainsTable("tblErrors"))

@@ -77,8 +77,17 @@ namespace Belveza.ECM.Migration.Common
         public override System.Data.IDataReader GetDataReader(string sql, ref System.Data.IDbCommand cmd)
         {
             MySqlConnection conn = getNewConnection();
-            cmd = new MySqlCommand(sql, conn);
-            return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            try
+            {
+                cmd = new MySqlCommand(sql, conn);
+                return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                // Without a reader nothing closes the connection.
+                conn.Dispose();
+                throw;
+            }
         }
 
         /// <summary>

@@ -84,8 +84,17 @@ namespace Belveza.ECM.Migration.Common
         public override System.Data.IDataReader GetDataReader(string sql, ref System.Data.IDbCommand cmd)
         {
             System.Data.Odbc.OdbcConnection conn = getNewConnection();
-            cmd = new System.Data.Odbc.OdbcCommand(sql, conn);
-            return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            try
+            {
+                cmd = new System.Data.Odbc.OdbcCommand(sql, conn);
+                return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                // Without a reader nothing closes the connection.
+                conn.Dispose();
+                throw;
+            }
         }
 
         /// <summary>

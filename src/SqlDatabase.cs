@@ -103,8 +103,17 @@ namespace Belveza.ECM.Migration.Common
         public override System.Data.IDataReader GetDataReader(string sql, ref System.Data.IDbCommand cmd)
         {
             SqlConnection conn = getNewConnection();
-            cmd = new SqlCommand(sql, conn);
- 	        return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            try
+            {
+                cmd = new SqlCommand(sql, conn);
+                return cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                // Without a reader nothing closes the connection.
+                conn.Dispose();
+                throw;
+            }
         }
 
         public override void Dispose()

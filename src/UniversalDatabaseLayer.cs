@@ -29,7 +29,7 @@ namespace Belveza.ECM.Migration.Common
                     // check if name is valid
                     Regex re = new Regex("Provider=([a-zA-Z0-9]+);(.+)", RegexOptions.IgnoreCase);
                     Match m = re.Match(info.ConnectionString);
-                    if (m == null)
+                    if (!m.Success)
                     {
                         throw new ArgumentException("No provider for database interface");
                     }
@@ -47,7 +47,7 @@ namespace Belveza.ECM.Migration.Common
             }
             else if (!string.IsNullOrEmpty(info.FileName))
             {
-                // Only .mdb and .sdf are recognised; any other extension leaves type null.
+                // Only .mdb and .sdf are recognised; any other extension is refused.
                 string extension = Path.GetExtension(info.FileName);
                 if (string.Compare(extension, ".mdb", true) == 0)
                 {
@@ -56,6 +56,10 @@ namespace Belveza.ECM.Migration.Common
                 else if (string.Compare(extension, ".sdf", true)  == 0)
                 {
                     type = typeof(SqlCompactDatabase);
+                }
+                else
+                {
+                    throw new ArgumentException("No database interface for file " + info.FileName);
                 }
             }
             else

@@ -61,7 +61,7 @@ namespace CYMEVEL.Migration.Common.Tests
         [Fact]
         public void MySqlLayerReadsWritesAndDescribesTables()
         {
-            string table = "docs_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string table = "Docs_" + Guid.NewGuid().ToString("N").Substring(0, 8);
             using (UniversalDatabaseLayer db = new UniversalDatabaseLayer(MySqlInfo()))
             {
                 db.Open();

@@ -89,7 +89,8 @@ namespace Belveza.ECM.Migration.Common.Schema
         /// </summary>
         public void SyncInvalidFiles(StringCollection coll)
         {
-            foreach(InvalidFile file in this.InvalidFiles)
+            // Runs over a copy, because deleting a file takes it out of the collection.
+            foreach(InvalidFile file in this.InvalidFiles.ToList())
             {
                 // Compares lower-cased stored names, so coll must hold lower-case names for
                 // matches to be found; coll is modified by this call.

@@ -116,6 +116,9 @@ namespace DevExpress.Xpo
 
         public IDataLayer DataLayer { get; private set; }
 
+        /// <summary>Raised for each deleted object, so that the collections holding it drop it.</summary>
+        internal event Action<XPObject> ObjectDeleted;
+
         public XPDictionary Dictionary
         {
             get { return DataLayer.Dictionary; }
@@ -195,6 +198,7 @@ namespace DevExpress.Xpo
                 _loaded[obj.GetType()].Remove(obj.Oid);
             }
             obj.IsDeleted = true;
+            ObjectDeleted?.Invoke(obj);
         }
 
         internal List<XPObject> Load(Type type, CriteriaOperator criteria, bool firstOnly)
@@ -401,6 +405,7 @@ namespace DevExpress.Xpo
         public XPCollection(Session session, CriteriaOperator criteria)
         {
             _objects = session.Load(typeof(T), criteria, false).Cast<T>().ToList();
+            session.ObjectDeleted += deleted => _objects.Remove(deleted as T);
         }
 
         public void Add(T obj)
@@ -411,7 +416,7 @@ namespace DevExpress.Xpo
 
         public IEnumerator<T> GetEnumerator()
         {
-            return _objects.ToList().GetEnumerator();
+            return _objects.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
