@@ -227,7 +227,7 @@ namespace Belveza.ECM.Migration.Common
                         masks.Add(mask);
                     }
                 }
-                catch (Exception ex) { m_logger.Error("GetMaskList() error occured: ", ex);  ex.ToString(); }
+                catch (Exception ex) { m_logger.Error("GetMaskList() error occured: ", ex);  throw; }
             }
 
             return masks.ToArray();
@@ -298,9 +298,12 @@ namespace Belveza.ECM.Migration.Common
             }
             catch (Exception ex)
             {
-                // suppress WORDDOC2008 error
+                // suppress WORDDOC2008 error; only a mask that is not found gives -1
                 if (ex.Message.IndexOf("ELOIX:5023") == -1)
+                {
                     m_logger.Error("lookupMaskName error occured: ", ex);
+                    throw;
+                }
             }
             return iID;
         }
@@ -312,10 +315,8 @@ namespace Belveza.ECM.Migration.Common
         /// <returns>requested user group ID</returns>
         public int LookupUserName(string userName, bool create)
         {
-            // Reads m_ixWrapper directly rather than the IXWrapper property, so no login happens
-            // here; a wrapper must already exist from an earlier call. A result of -1 means not
-            // found.
-            int id = m_ixWrapper.LookupUserName(userName);
+            // The IXWrapper property logs in first if needed. A result of -1 means not found.
+            int id = IXWrapper.LookupUserName(userName);
             if (id == -1 && create)
             {
                 try
@@ -373,8 +374,10 @@ namespace Belveza.ECM.Migration.Common
                 config.ApplicationID = "ECMMigrator - " + Environment.MachineName;
                 config.IndexServerURL = respositoryName;
                 
-                m_ixWrapper = new ELOIXWrapper(config);
-                m_ixWrapper.Login();
+                // Kept only once the login succeeded, so a failed login is tried again on next use.
+                ELOIXWrapper ixWrapper = new ELOIXWrapper(config);
+                ixWrapper.Login();
+                m_ixWrapper = ixWrapper;
 
                 log.InfoFormat("Licensee: {0}", m_ixWrapper.GetLicenseeName());
                 m_version = m_ixWrapper.GetIXVersion();
@@ -447,7 +450,8 @@ namespace Belveza.ECM.Migration.Common
         public string StoreDocument(IELOObject eloObject, ExpressionDictionary dic = null)
         {
             //serially convert eloObject!
-            ELOStructureGenerator up = new ELOStructureGenerator(m_ixWrapper);
+            // Logs in first unless the export provider stores the document, which needs no login.
+            ELOStructureGenerator up = new ELOStructureGenerator(m_storeProvider == null ? IXWrapper : m_ixWrapper);
 
             Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOTransferStatus state = null;
 
@@ -902,8 +906,7 @@ namespace Belveza.ECM.Migration.Common
 
                     //lookup mask name and load existing mask or create new one!
                     keyForm.ID = LookupMaskName(keyForm.FormName);
-                    // -1 is LookupMaskName's not-found result, which also covers lookup errors it
-                    // caught and logged.
+                    // -1 is LookupMaskName's not-found result; other lookup errors are thrown.
                     if (keyForm.ID == -1)
                     {
                         if (string.IsNullOrEmpty(keyForm.FormName))
@@ -997,16 +1000,16 @@ namespace Belveza.ECM.Migration.Common
             }
             finally
             {
-                // Only non-null when checkin above did not complete; checks the mask back in with
-                // a lock argument so a checked-out mask is not left locked on the server. Errors
-                // are swallowed so they do not hide the original exception.
+                // Only non-null when checkin above did not complete; only releases the lock, so a
+                // checked-out mask is not left locked on the server and none of the changes made
+                // above are written. Errors are swallowed so they do not hide the original exception.
                 if (docMask != null)
                 {
                     lock (this.IndexServer)
                     {
                         try
                         {
-                            IndexServer.checkinDocMask(docMask, EloixClient.IndexServer.DocMaskC.mbAll, EloixClient.IndexServer.LockC.YES);
+                            IndexServer.checkinDocMask(docMask, EloixClient.IndexServer.DocMaskC.mbOnlyUnlock, EloixClient.IndexServer.LockC.YES);
                         }
                         catch
                         {

@@ -102,6 +102,11 @@ namespace CYMEVEL.Migration.Common.Tests
             // Never strips them even without keyword folders.
             doc = server.checkoutSord(provider.StoreDocument(Transformed(InvoiceProfile(false, KeywordingHandling.Never), provider, "A-3", Elo.TempFile("three"))));
             Assert.Empty(doc.objKeys);
+
+            // A provider that has not logged in yet logs in when it stores.
+            IELOProvider notLoggedIn = connection.CreateProvider(false);
+            notLoggedIn.StoreDocument(Transformed(InvoiceProfile(true, KeywordingHandling.Always), notLoggedIn, "A-4", Elo.TempFile("four")));
+            Assert.Equal("A-4", Key(server.checkoutSord(folder.id.ToString()), "INVNO"));
         }
 
         [Fact]
@@ -221,6 +226,7 @@ namespace CYMEVEL.Migration.Common.Tests
             Assert.Throws<Exception>(() => provider.LookupUserName("auditor", false));
             int created = provider.LookupUserName("auditor", true);
             Assert.Equal(created, provider.LookupUserName("AUDITOR", false));
+            Assert.Equal(created, connection.CreateProvider(false).LookupUserName("auditor", false));
             Assert.Equal("auditor", Elo.Server(connection).findUser("auditor").name);
         }
 
@@ -279,6 +285,10 @@ namespace CYMEVEL.Migration.Common.Tests
             Assert.Equal(12, explicitLogin.GetMajorVersion());
             Elo.WriteMask(explicitLogin, "Written after an explicit login", "INVNO");
             Assert.Equal(new[] { "Written after an explicit login" }, explicitLogin.GetMaskList());
+
+            IELOProvider failedLogin = connection.CreateProvider(false);
+            Assert.ThrowsAny<Exception>(() => failedLogin.Login(string.Empty, connection.ELOPassword, connection.RepositoryURL));
+            Assert.Equal(12, failedLogin.GetMajorVersion());
 
             ConnectionProfile nobody = Elo.NewConnection();
             nobody.ELOUserName = string.Empty;

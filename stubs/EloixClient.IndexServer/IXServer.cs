@@ -98,6 +98,8 @@ namespace EloixClient.IndexServer
         {
             lock (_sync)
             {
+                if (docMaskZ.bset == DocMaskC.mbOnlyUnlock.bset)
+                    return docMask.id;
                 if (string.IsNullOrEmpty(docMask.name))
                     throw new ArgumentException("A mask needs a name");
                 DocMask sameName = _masks.Values.FirstOrDefault(m => string.Equals(m.name, docMask.name, StringComparison.OrdinalIgnoreCase));

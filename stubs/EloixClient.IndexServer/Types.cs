@@ -26,6 +26,8 @@ namespace EloixClient.IndexServer
     public static class DocMaskC
     {
         public static readonly DocMaskZ mbAll = new DocMaskZ(-1L);
+        /// <summary>No member is written; the checkin only releases the lock.</summary>
+        public static readonly DocMaskZ mbOnlyUnlock = new DocMaskZ(0L);
     }
 
     public class LockZ
