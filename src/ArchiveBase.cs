@@ -103,8 +103,8 @@ namespace Belveza.ECM.Migration.Common
 		{
 			Dictionary<string, object> pairs = new Dictionary<string, object>();
 			Type type = this.GetType();
-			BindingFlags flags2 = BindingFlags.GetProperty |BindingFlags.Instance | BindingFlags.Public;
-			foreach (PropertyInfo info in type.GetProperties(flags2))
+			BindingFlags flags = BindingFlags.GetProperty |BindingFlags.Instance | BindingFlags.Public;
+			foreach (PropertyInfo info in type.GetProperties(flags))
 			{
 				bool includeOverride = false;
 				object[] attributes = info.GetCustomAttributes(typeof(BrowsableAttribute), true);

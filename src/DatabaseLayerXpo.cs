@@ -30,36 +30,36 @@ namespace Belveza.ECM.Migration.Common {
             }
         }
         public virtual void Open() {
-            string str;
+            string connectionString;
             if (this._profile == null && string.IsNullOrEmpty(_xpoConnectionString))
                 throw new ArgumentNullException("No migration database profile/XPO connection string is available");
 
             if (string.IsNullOrEmpty(_xpoConnectionString))
             {
-                str = string.Format("XpoProvider={0};{1}", this._profile.Provider, this._profile.ConnectionString);
+                connectionString = string.Format("XpoProvider={0};{1}", this._profile.Provider, this._profile.ConnectionString);
                 if (!string.IsNullOrEmpty(this._profile.UserName))
                 {
-                    if (!str.EndsWith(";"))
-                        str = str + ";";
-                    str = str + string.Format("User Id={0}", ((object)this._profile.UserName));
+                    if (!connectionString.EndsWith(";"))
+                        connectionString = connectionString + ";";
+                    connectionString = connectionString + string.Format("User Id={0}", ((object)this._profile.UserName));
                 }
                 if (!string.IsNullOrEmpty(this._profile.Password))
                 {
-                    if (!str.EndsWith(";"))
-                        str = str + ";";
-                    str = str + string.Format("Password={0}", ((object)this._profile.Password));
+                    if (!connectionString.EndsWith(";"))
+                        connectionString = connectionString + ";";
+                    connectionString = connectionString + string.Format("Password={0}", ((object)this._profile.Password));
                 }
             }
             else {
-                str = _xpoConnectionString;
+                connectionString = _xpoConnectionString;
             }
             
-            AutoCreateOption defaultValue = AutoCreateOption.DatabaseAndSchema;
+            AutoCreateOption autoCreateOption = AutoCreateOption.DatabaseAndSchema;
 
             if (_refDictionary.Classes.Count > 0)
-                defaultValue = AutoCreateOption.DatabaseAndSchema;
+                autoCreateOption = AutoCreateOption.DatabaseAndSchema;
 
-            _dataStore = XpoDefault.GetConnectionProvider(str, defaultValue);
+            _dataStore = XpoDefault.GetConnectionProvider(connectionString, autoCreateOption);
             _dataLayer = new ThreadSafeDataLayer(_refDictionary, this._dataStore);
             this._session = new Session(_dataLayer);
         }

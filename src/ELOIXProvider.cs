@@ -451,7 +451,7 @@ namespace Belveza.ECM.Migration.Common
         {
             //serially convert eloObject!
             // Logs in first unless the export provider stores the document, which needs no login.
-            ELOStructureGenerator up = new ELOStructureGenerator(m_storeProvider == null ? IXWrapper : m_ixWrapper);
+            ELOStructureGenerator structureGenerator = new ELOStructureGenerator(m_storeProvider == null ? IXWrapper : m_ixWrapper);
 
             Belveza.Runtime.Wrappers.ELOIndexServerBS.ELOTransferStatus state = null;
 
@@ -544,7 +544,7 @@ namespace Belveza.ECM.Migration.Common
                 // Runs before each folder checkin: for keyword-tagged folders it sets the
                 // document's mask and copies every key whose name matches a mask line,
                 // case-insensitive. Keys with no matching mask line are dropped.
-                up.BeforeCheckin += delegate(ELOStructureElementContext ctx)
+                structureGenerator.BeforeCheckin += delegate(ELOStructureElementContext ctx)
                 {
                     var tag = (bool)ctx.Element.Tag;
                     var targetSord = ctx.TargetSord;
@@ -597,7 +597,7 @@ namespace Belveza.ECM.Migration.Common
                     
                 // Map fields are not mask lines, so they are written after checkin into the
                 // "objekte" map of the folder, which needs its server ID.
-                up.AfterCheckin += delegate(ELOStructureElementContext ctx) {
+                structureGenerator.AfterCheckin += delegate(ELOStructureElementContext ctx) {
 					if ((bool)ctx.Element.Tag)
 					{
 						var keys = new List<Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOKeyValue>();
@@ -616,10 +616,10 @@ namespace Belveza.ECM.Migration.Common
 					}
 				};
                 string lastPath = null;
-                up.Generate(elements, dic);
+                structureGenerator.Generate(elements, dic);
                 // Only one parent ID is returned in this branch, the one the generator reports
                 // after building all structures.
-                lastPath = up.GetParentId();
+                lastPath = structureGenerator.GetParentId();
                 returnedPaths.Add(lastPath);
                 
             }
@@ -670,19 +670,19 @@ namespace Belveza.ECM.Migration.Common
             m_logger.InfoFormat("New ParentID set to {0}", eloObject.ParentID);
             }
 
-            bool keywording = false;
+            bool stripKeywording = false;
             // Never and IfNoFolderKeywording-with-folder-keywording both strip keys and mask from
             // the document itself, leaving index data on folders only.
             if (eloObject.MigrationProfile.KeywordingHandling == KeywordingHandling.Never)
             {
-                keywording = true;
+                stripKeywording = true;
             }
             else if (eloObject.MigrationProfile.KeywordingHandling == KeywordingHandling.IfNoFolderKeywording & attachKeywords)
             {
-                keywording = true;
+                stripKeywording = true;
             }
 
-            if (keywording)
+            if (stripKeywording)
             {
                 eloObject.Keys.Clear();
                 eloObject.MaskName = string.Empty;

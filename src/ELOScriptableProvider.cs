@@ -70,10 +70,10 @@ namespace Belveza.ECM.Migration.Common
 			}
 			set
 			{
-				string _oldVal = _scriptCode == null ? string.Empty : _scriptCode;
-				string _newVal = value == null ? string.Empty : value;
+				string oldValue = _scriptCode == null ? string.Empty : _scriptCode;
+				string newValue = value == null ? string.Empty : value;
 
-				if (_oldVal.CompareTo(_newVal) != 0)
+				if (oldValue.CompareTo(newValue) != 0)
 				{
 					_scriptCode = value;
 					compileScript();

@@ -331,8 +331,8 @@ namespace Belveza.ECM.Migration.Common
 
 			// Unlike "settings" and "migrationdbprofiles", this section is required; a file
 			// without it throws a NullReferenceException on the loop.
-			XmlNode node1 = config.SelectSingleNode("connectionprofiles");
-			foreach (XmlNode profnode in node1.ChildNodes)
+			XmlNode connectionProfilesNode = config.SelectSingleNode("connectionprofiles");
+			foreach (XmlNode profnode in connectionProfilesNode.ChildNodes)
 			{
 				ConnectionProfile profile = new ConnectionProfile();
 				foreach (XmlNode loopnode in profnode.ChildNodes)
@@ -389,8 +389,8 @@ namespace Belveza.ECM.Migration.Common
 			}
 			// This section is also required, and it must come after the connection profiles have
 			// been read, because "connectionprofileid" is resolved against _connectionProfiles.
-			XmlNode node2 = config.SelectSingleNode("migrationprofiles");
-			foreach (XmlNode profnode in node2.ChildNodes)
+			XmlNode migrationProfilesNode = config.SelectSingleNode("migrationprofiles");
+			foreach (XmlNode profnode in migrationProfilesNode.ChildNodes)
 			{
 				MigrationProfile profile = new MigrationProfile();
 
@@ -746,19 +746,19 @@ namespace Belveza.ECM.Migration.Common
 				profNode.AppendChild(doc.CreateElement("script")).InnerText = profile.Script;
 				profNode.AppendChild(doc.CreateElement("keywordinghandling")).InnerText = ((int)profile.KeywordingHandling).ToString();
 
-				foreach (RepositoryStructure structure1 in profile.Structures)
+				foreach (RepositoryStructure structure in profile.Structures)
 				{
 					XmlNode structNode = structuresNode.AppendChild(doc.CreateElement("structure"));
 					// Only the first ElementCount positions are written. Load refills them from
 					// index 0 in the same order.
-					for (int i = 0; i < structure1.ElementCount; i++)
+					for (int i = 0; i < structure.ElementCount; i++)
 					{
 						XmlNode elementNode = structNode.AppendChild(doc.CreateElement("element"));
-						elementNode.Attributes.Append(doc.CreateAttribute("sortmode")).InnerText = ((int)structure1[i].SortMode).ToString();
-						elementNode.Attributes.Append(doc.CreateAttribute("condition")).InnerText = structure1[i].Condition;
-						elementNode.Attributes.Append(doc.CreateAttribute("applykeywording")).InnerText = (structure1[i].ApplyKeywording) ? "1" : "0";
-						elementNode.Attributes.Append(doc.CreateAttribute("alwaysnew")).InnerText = (structure1[i].AlwaysNew) ? "1" : "0";
-						elementNode.InnerText = (String) structure1[i];
+						elementNode.Attributes.Append(doc.CreateAttribute("sortmode")).InnerText = ((int)structure[i].SortMode).ToString();
+						elementNode.Attributes.Append(doc.CreateAttribute("condition")).InnerText = structure[i].Condition;
+						elementNode.Attributes.Append(doc.CreateAttribute("applykeywording")).InnerText = (structure[i].ApplyKeywording) ? "1" : "0";
+						elementNode.Attributes.Append(doc.CreateAttribute("alwaysnew")).InnerText = (structure[i].AlwaysNew) ? "1" : "0";
+						elementNode.InnerText = (String) structure[i];
 					}
 				}
 				foreach (FieldMapping mapping in profile.FieldMappings)

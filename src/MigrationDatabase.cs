@@ -45,8 +45,8 @@ namespace Belveza.ECM.Migration.Common
 		/// </summary>
 		public void DeleteRecord(string docUniqueID)
 		{
-			string sqlStringX = String.Format("DELETE FROM tblDocuments WHERE DocUniqueID = '{0}'", EscapeSql(docUniqueID));
-            Execute(sqlStringX);
+			string sqlString = String.Format("DELETE FROM tblDocuments WHERE DocUniqueID = '{0}'", EscapeSql(docUniqueID));
+            Execute(sqlString);
 		}
 
 		/// <summary>

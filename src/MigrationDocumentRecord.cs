@@ -95,11 +95,11 @@ namespace Belveza.ECM.Migration.Common
             set { this.m_startPage = value; }
         }
 
-        private string m_uniqeID = "";
+        private string m_uniqueID = "";
         public string UniqueID
         {
-            get { return this.m_uniqeID; }
-            set { this.m_uniqeID = value; }
+            get { return this.m_uniqueID; }
+            set { this.m_uniqueID = value; }
         }
     }
 }

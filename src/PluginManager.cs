@@ -53,7 +53,7 @@ namespace Belveza.ECM.Migration.Common
         /// <returns>An array of found plugins at runtime</returns>
 		public static PluginAttribute[] EnumPlugins(bool uiPlugins, bool migrationPlugins) 
 		{
-			List<PluginAttribute> arcs = new List<PluginAttribute>();
+			List<PluginAttribute> plugins = new List<PluginAttribute>();
 
             if (!m_assembliesLoaded) 
 			{
@@ -123,11 +123,11 @@ namespace Belveza.ECM.Migration.Common
 					{
 						foreach (object o in customAttributes)
 						{
-							PluginAttribute archiveAssembly = (PluginAttribute)o;
+							PluginAttribute plugin = (PluginAttribute)o;
 							// A plugin may match both flags but is added once per attribute.
-							if ((archiveAssembly.IsMigrationPlugin() && migrationPlugins) || (archiveAssembly.IsUIPlugin() && uiPlugins)) 
+							if ((plugin.IsMigrationPlugin() && migrationPlugins) || (plugin.IsUIPlugin() && uiPlugins)) 
 							{
-								arcs.Add((PluginAttribute)o);
+								plugins.Add(plugin);
 							}
 						}
 					}
@@ -138,7 +138,7 @@ namespace Belveza.ECM.Migration.Common
 				}
 			}
 
-			return arcs.ToArray();
+			return plugins.ToArray();
 		}
 
         /// <summary>
@@ -168,11 +168,11 @@ namespace Belveza.ECM.Migration.Common
 		{
 			// Searches both UI and migration plugins; returns null when no id matches.
 			PluginAttribute ret = null;
-			foreach (PluginAttribute arc in EnumPlugins(true, true)) 
+			foreach (PluginAttribute plugin in EnumPlugins(true, true)) 
 			{
-				if (arc.Id.Equals(guid)) 
+				if (plugin.Id.Equals(guid)) 
 				{
-					ret = arc;
+					ret = plugin;
 					break;
 				}
 			}
