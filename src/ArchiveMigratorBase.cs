@@ -5,7 +5,6 @@ using log4net.Appender;
 using log4net.Layout;
 using System.IO;
 using log4net.Core;
-using log4net.Repository.Hierarchy;
 using log4net.Config;
 
 namespace Belveza.ECM.Migration.Common
@@ -108,7 +107,7 @@ namespace Belveza.ECM.Migration.Common
 			}
 			catch(Exception)
 			{
-				_loggerRepository = LogManager.CreateRepository("Migrator-" + archive.ArchiveID);
+				_loggerRepository = LogManager.CreateRepository(loggerName);
 				_logger = LogManager.GetLogger(loggerName, GetType());
 			}
 			// Debug messages are dropped for this job whatever the root configuration says.
@@ -145,8 +144,6 @@ namespace Belveza.ECM.Migration.Common
 
 					// Configure the new logger repository.
 					BasicConfigurator.Configure(_loggerRepository, new IAppender[] { fileAppender });
-
-					Logger logger = ((Logger)((ILoggerWrapper)_logger).Logger);
 					return;
 				}
 			}

@@ -67,9 +67,8 @@ namespace Belveza.ECM.Migration.Common {
             XmlNode root = doc.AppendChild(doc.CreateElement("passwordcache"));
             foreach (string key in _cacheItems.Keys) {
                 XmlNode item = root.AppendChild(doc.CreateElement("cacheitem"));
-                string itemKey = key;
                 Credentials creds = _cacheItems[key];
-                item.AppendChild(doc.CreateElement("key")).InnerText = itemKey;
+                item.AppendChild(doc.CreateElement("key")).InnerText = key;
                 XmlNode itemCreds = item.AppendChild(doc.CreateElement("credentials"));
                 itemCreds.AppendChild(doc.CreateElement("username")).InnerText = creds.UserName;
                 itemCreds.AppendChild(doc.CreateElement("password")).InnerText = Belveza.Security.Utils.EncryptPassword(creds.Password);

@@ -15,7 +15,7 @@ namespace Belveza.ECM.Migration.Common {
             _profile = profile;
         }
         public int CountRecords<T>(CriteriaOperator opCode) {
-            object obj = this._session.Evaluate<T>(CriteriaOperator.Parse("Count()", new object[] { }), opCode);
+            object obj = this._session.Evaluate<T>(CriteriaOperator.Parse("Count()"), opCode);
             if (((obj is int) || (obj is long)))
                 return Convert.ToInt32(obj);
             return 0;
@@ -41,13 +41,13 @@ namespace Belveza.ECM.Migration.Common {
                 {
                     if (!connectionString.EndsWith(";"))
                         connectionString = connectionString + ";";
-                    connectionString = connectionString + string.Format("User Id={0}", ((object)this._profile.UserName));
+                    connectionString = connectionString + string.Format("User Id={0}", this._profile.UserName);
                 }
                 if (!string.IsNullOrEmpty(this._profile.Password))
                 {
                     if (!connectionString.EndsWith(";"))
                         connectionString = connectionString + ";";
-                    connectionString = connectionString + string.Format("Password={0}", ((object)this._profile.Password));
+                    connectionString = connectionString + string.Format("Password={0}", this._profile.Password);
                 }
             }
             else {

@@ -222,7 +222,6 @@ namespace Belveza.ECM.Migration.Common
                     for (int i = 0; i < ed.maskNames.Length; i++)
                     {
                         EloixClient.IndexServer.MaskName em = ed.maskNames[i];
-                        var id = em.id.ToString();
                         string mask = em.name;
                         masks.Add(mask);
                     }
@@ -483,7 +482,6 @@ namespace Belveza.ECM.Migration.Common
                         ELOStructureElement sElem;
                         foreach (RepositoryStructureElement element in structure.Elements) {
                             string name = element.DisplayName;
-                            var apply = element.ApplyKeywording;
 
                         // Elements with the same display name (case-insensitive) at the same level
                         // are merged, so several structures sharing a prefix produce one folder

@@ -2,7 +2,6 @@ using System;
 using log4net;
 using Belveza.Parsers.Expressions;
 using System.Reflection;
-using System.Globalization;
 
 namespace Belveza.ECM.Migration.Common
 {
@@ -106,7 +105,6 @@ namespace Belveza.ECM.Migration.Common
 				string valstring = Convert.ToString(Eval(field.Value, dic));
 				try
 				{
-					CultureInfo usculture = new CultureInfo("de-DE");
 					// Text keeps its form (leading zeros); only numbers are formatted as decimals.
 					if (!(val is string))
 					{

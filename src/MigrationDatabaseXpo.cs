@@ -54,12 +54,12 @@ namespace Belveza.ECM.Migration.Common
 		/// </summary>
 		public void DeleteRepositoryRecords(MigrationRepository rep, MigrationStatus? status)
 		{
-			CriteriaOperator crit = CriteriaOperator.Parse("RepositorySource = ?", (object) rep.Oid);
+			CriteriaOperator crit = CriteriaOperator.Parse("RepositorySource = ?", rep.Oid);
 			if (status.HasValue)
 			{
-				crit = CriteriaOperator.And(crit, CriteriaOperator.Parse("Status = ?", (object) (int) status.Value));
+				crit = CriteriaOperator.And(crit, CriteriaOperator.Parse("Status = ?", (int) status.Value));
 			}
-			using (UnitOfWork uow = new UnitOfWork(this._dataLayer, new IDisposable[0]))
+			using (UnitOfWork uow = new UnitOfWork(this._dataLayer))
 			{
 				uow.Delete<MigrationDocument>(crit);
 				uow.CommitChanges();

@@ -124,7 +124,6 @@ namespace Belveza.ECM.Migration.Common
         public override void Open()
         {
             SqlCeConnection conn = SqlCeConnection;
-            System.Data.ConnectionState state = conn.State;
         }
 
         public override System.Data.IDataReader GetDataReader(string sql, ref System.Data.IDbCommand cmd)
