@@ -189,7 +189,7 @@ namespace Belveza.ECM.Migration.Common
 		{
 			// Empty or null input gives the smallest decimal as a marker value; a lone "." gives
 			// zero.
-			decimal ret = new Decimal(-1, -1, -1, true, 0);
+			decimal ret = decimal.MinValue;
 			if ( val == "." )
 			{
 				ret = new decimal(0);
