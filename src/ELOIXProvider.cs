@@ -158,7 +158,7 @@ namespace Belveza.ECM.Migration.Common
         /// <returns>Current archive GUID</returns>
         public string GetArchiveGuid()
         {
-            // m_archiveGuid is never assigned in the shown code, so each call asks the server.
+            // m_archiveGuid is never assigned, so each call asks the server.
             string tmp = m_archiveGuid;
 
             if (String.IsNullOrEmpty(tmp))
